@@ -280,7 +280,7 @@ public partial class App : Application
             await Task.Delay(TimeSpan.FromSeconds(1));
         // Connects only from Disconnected, so a connection already made or in progress is left
         // alone.
-        if (state.CoreAvailable && state.Status == CoreStatusKind.Disconnected)
+        if (state.CoreAvailable && state.Status == ConnectionStatus.Disconnected)
             await state.ConnectAsync();
     }
 

@@ -61,7 +61,7 @@ public sealed partial class RulesPage : Page
     private void OnRoutingChanged(object? sender, EventArgs e) => Render();
 
     // The presets that proxy by default keep a list of what goes direct, and the other way round.
-    private static bool ListGoesDirect(Preset preset) => preset is Preset.ProxyWithout or Preset.DirectWithout;
+    private static bool ListGoesDirect(Preset preset) => preset is Preset.All or Preset.RussiaDirect;
 
     /// <summary>
     /// Returns the live list inside the routing given, so callers pass a clone when they mean to
@@ -267,7 +267,7 @@ public sealed partial class RulesPage : Page
     private static RoutingRule? Find(IEnumerable<RoutingRule> rules, string id) => rules.FirstOrDefault(r => r.Id == id);
 
     /// <summary>
-    /// Any kind other than Direct, Block or Server, Current included, reads as "via current
+    /// Any kind other than Direct, Block or Server, Proxy included, reads as "via current
     /// server".
     /// </summary>
     internal static FrameworkElement TargetLabel(RuleTarget target)
@@ -308,7 +308,7 @@ public sealed partial class RulesPage : Page
             menu.Items.Clear();
             foreach (var (kind, text) in new[]
             {
-                (RuleTargetKind.Current, Texts.ViaCurrentServer),
+                (RuleTargetKind.Proxy, Texts.ViaCurrentServer),
                 (RuleTargetKind.Direct, Texts.Direct),
                 (RuleTargetKind.Block, Texts.Block),
             })
@@ -561,7 +561,7 @@ public sealed partial class RulesPage : Page
         {
             return;
         }
-        // The radio buttons' Tag holds an enum member name, such as "ProxyWithout". A Tag that
+        // The radio buttons' Tag holds an enum member name, such as "All". A Tag that
         // isn't one makes Parse throw.
         var preset = Enum.Parse<Preset>((string)((FrameworkElement)sender).Tag);
         // Checked fires for the button that was clicked. Re-checking the current preset saves
@@ -750,27 +750,27 @@ public sealed partial class RulesPage : Page
         _rendering = true;
         try
         {
-            PresetAll.IsChecked = routing.Preset == Preset.ProxyWithout;
-            PresetRussiaDirect.IsChecked = routing.Preset == Preset.DirectWithout;
-            PresetForeignViaProxy.IsChecked = routing.Preset == Preset.ProxyWith;
-            PresetSelectedViaProxy.IsChecked = routing.Preset == Preset.DirectWith;
+            PresetAll.IsChecked = routing.Preset == Preset.All;
+            PresetRussiaDirect.IsChecked = routing.Preset == Preset.RussiaDirect;
+            PresetForeignViaProxy.IsChecked = routing.Preset == Preset.ForeignViaProxy;
+            PresetSelectedViaProxy.IsChecked = routing.Preset == Preset.SelectedViaProxy;
             ListTitle.Text = routing.Preset switch
             {
-                Preset.DirectWithout => Texts.AlwaysDirect,
-                Preset.ProxyWith => Texts.AlsoViaProxy,
-                Preset.DirectWith => Texts.ViaProxy,
+                Preset.RussiaDirect => Texts.AlwaysDirect,
+                Preset.ForeignViaProxy => Texts.AlsoViaProxy,
+                Preset.SelectedViaProxy => Texts.ViaProxy,
                 _ => Texts.AlwaysDirect,
             };
             ListSubtitle.Text = routing.Preset switch
             {
-                Preset.DirectWithout => Texts.AlsoDirectHint,
-                Preset.ProxyWith => Texts.AlsoViaProxyHint,
-                Preset.DirectWith => Texts.ViaProxyHint,
+                Preset.RussiaDirect => Texts.AlsoDirectHint,
+                Preset.ForeignViaProxy => Texts.AlsoViaProxyHint,
+                Preset.SelectedViaProxy => Texts.ViaProxyHint,
                 _ => Texts.AlwaysDirectHint,
             };
             var list = ListOf(routing);
-            // Only the ProxyWith preset shows the services as fixed chips.
-            var fixedChips = routing.Preset == Preset.ProxyWith;
+            // Only the ForeignViaProxy preset shows the services as fixed chips.
+            var fixedChips = routing.Preset == Preset.ForeignViaProxy;
             ListChips.Children.Clear();
             if (fixedChips)
             {
@@ -788,13 +788,13 @@ public sealed partial class RulesPage : Page
                     ListChips.Children.Add(EntryChip(entry));
                 }
             }
-            // The empty hint appears only for DirectWith. With no entries, that preset sends
+            // The empty hint appears only for SelectedViaProxy. With no entries, that preset sends
             // nothing through the proxy.
-            EmptyHint.Visibility = routing.Preset == Preset.DirectWith && list.Count == 0
+            EmptyHint.Visibility = routing.Preset == Preset.SelectedViaProxy && list.Count == 0
                 ? Visibility.Visible
                 : Visibility.Collapsed;
 
-            ServicesPanel.Visibility = routing.Preset == Preset.DirectWith ? Visibility.Visible : Visibility.Collapsed;
+            ServicesPanel.Visibility = routing.Preset == Preset.SelectedViaProxy ? Visibility.Visible : Visibility.Collapsed;
             ServiceChips.Children.Clear();
             foreach (var (tag, name) in Services)
             {

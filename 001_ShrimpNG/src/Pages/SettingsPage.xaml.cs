@@ -15,6 +15,8 @@ using System.ComponentModel;
 using System.Reflection;
 using Windows.ApplicationModel.DataTransfer;
 using Windows.System;
+using DispatcherQueueTimer = Microsoft.UI.Dispatching.DispatcherQueueTimer;
+using DispatcherQueuePriority = Microsoft.UI.Dispatching.DispatcherQueuePriority;
 using Settings = ShrimpNG.Services.AppSettings;
 
 namespace ShrimpNG.Pages;
@@ -36,7 +38,7 @@ public sealed partial class SettingsPage : Page
     private GeoFiles _geo;
     private bool _geoUpdating;
     private static readonly SubscriptionUpdate[] SubUpdates =
-        [SubscriptionUpdate.Auto, SubscriptionUpdate.EveryHours, SubscriptionUpdate.Daily, SubscriptionUpdate.Manual];
+        [SubscriptionUpdate.Auto, SubscriptionUpdate.Every12Hours, SubscriptionUpdate.Daily, SubscriptionUpdate.Manual];
 
     // The cores the interface can switch between — a system-wide setting, kept next to the
     // subscription refresh in the daemon's settings.
@@ -391,7 +393,7 @@ public sealed partial class SettingsPage : Page
     {
         // Counts the files that are current after the refresh, whether they were just downloaded
         // or already up to date.
-        var updated = results.Count(r => Is(r, GeoFileOutcome.Updated) || Is(r, GeoFileOutcome.AlreadyUpdated));
+        var updated = results.Count(r => Is(r, GeoFileOutcome.Updated) || Is(r, GeoFileOutcome.Unchanged));
 
         // At most one summary is shown, checked in this order: any download wins, then all already
         // current; an empty result list gets no summary.
@@ -402,11 +404,11 @@ public sealed partial class SettingsPage : Page
                 ? Texts.GeoTakesEffectLater : "";
             AddGeoNotice(InfoBarSeverity.Success, Texts.GeoFilesUpdated, hint);
         }
-        else if (results.Count > 0 && results.All(r => Is(r, GeoFileOutcome.AlreadyUpdated)))
+        else if (results.Count > 0 && results.All(r => Is(r, GeoFileOutcome.Unchanged)))
         {
             AddGeoNotice(InfoBarSeverity.Informational, Texts.GeoUpToDate, Texts.GeoUpToDateHint);
         }
-        else if (updated == 0 && results.Any(r => Is(r, GeoFileOutcome.NotDownloaded)))
+        else if (updated == 0 && results.Any(r => Is(r, GeoFileOutcome.Unreachable)))
         {
             AddGeoNotice(InfoBarSeverity.Error, Texts.GeoCouldNotUpdate, Texts.GeoUnreachable);
         }
@@ -415,7 +417,7 @@ public sealed partial class SettingsPage : Page
         {
             switch (result.Outcome)
             {
-                case GeoFileOutcome.MissingCodes:
+                case GeoFileOutcome.LacksCodes:
                     // Example: codes ["RU", "CN"] are shown as "ru, cn".
                     var codes = string.Join(", ", result.MissingCodes.Select(c => c.ToLowerInvariant()));
                     AddGeoNotice(InfoBarSeverity.Warning, Texts.GeoFileNotUpdated(result.Name), Texts.GeoLacksCodes(codes));
@@ -425,7 +427,7 @@ public sealed partial class SettingsPage : Page
                     break;
                 // With no file updated, an undownloaded file is covered by the overall error, so
                 // it gets its own notice only when some other file did update.
-                case GeoFileOutcome.NotDownloaded when updated > 0:
+                case GeoFileOutcome.Unreachable when updated > 0:
                 case GeoFileOutcome.Failed:
                     AddGeoNotice(InfoBarSeverity.Error, Texts.GeoFileNotUpdated(result.Name), "");
                     break;

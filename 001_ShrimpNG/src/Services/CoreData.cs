@@ -306,7 +306,7 @@ public sealed class CoreData {
             Method = AppSettings.Current.PingMethod switch {
                 "tcp" => LatencyMethod.Tcp,
                 "tls" => LatencyMethod.Tls,
-                _ => LatencyMethod.Icmp
+                _ => LatencyMethod.Http
             }
         };
 

@@ -9,25 +9,25 @@ namespace ShrimpNG.Services;
 // failure the core's own text is used.
 public static class FetchText {
     /// <summary>
-    /// Http is matched only with a positive status; an Http failure with status 0 falls through to
+    /// HttpStatus is matched only with a positive status; an HttpStatus failure with status 0 falls through to
     /// the core's text, as do reasons not listed here.
     /// </summary>
     public static string Reason(FetchFailure? failure, string coreText) => failure switch {
         null => coreText,
         { Reason: FetchReason.Offline } => Texts.T("нет подключения к интернету", "no internet connection"),
-        { Reason: FetchReason.NotFound } => Texts.T("сервер подписки не найден — проверьте адрес и подключение к интернету", "the subscription server was not found — check the address and the internet connection"),
+        { Reason: FetchReason.HostNotFound } => Texts.T("сервер подписки не найден — проверьте адрес и подключение к интернету", "the subscription server was not found — check the address and the internet connection"),
         { Reason: FetchReason.Refused } => Texts.T("сервер подписки отклонил подключение", "the subscription server refused the connection"),
         { Reason: FetchReason.Unreachable } => Texts.T("сервер подписки недоступен", "the subscription server is unreachable"),
         { Reason: FetchReason.Timeout } => Texts.T("сервер подписки не ответил вовремя", "the subscription server did not respond in time"),
-        { Reason: FetchReason.Interrupted } => Texts.T("соединение с сервером подписки оборвалось", "the connection to the subscription server was interrupted"),
-        { Reason: FetchReason.Handshake } => Texts.T("не удалось установить защищённое соединение с сервером подписки", "couldn't set up a secure connection to the subscription server"),
+        { Reason: FetchReason.ConnectionLost } => Texts.T("соединение с сервером подписки оборвалось", "the connection to the subscription server was interrupted"),
+        { Reason: FetchReason.Tls } => Texts.T("не удалось установить защищённое соединение с сервером подписки", "couldn't set up a secure connection to the subscription server"),
         { Reason: FetchReason.Certificate } => Texts.T("сертификат сервера подписки не прошёл проверку", "the subscription server's certificate failed verification"),
-        { Reason: FetchReason.Http } when failure.HttpStatus > 0 => Http(failure.HttpStatus),
-        { Reason: FetchReason.EmptyBody } => Texts.T("сервер подписки прислал пустой ответ", "the subscription server sent an empty response"),
-        { Reason: FetchReason.BodyTooLarge } => Texts.T("подписка слишком большая", "the subscription is too large"),
-        { Reason: FetchReason.Insecure } => Texts.T("небезопасный адрес http:// — нужен https://", "an unsafe http:// address — https:// is needed"),
-        { Reason: FetchReason.BadUrl } => Texts.T("неверный адрес подписки", "an invalid subscription address"),
-        { Reason: FetchReason.NoUsableServers } => Texts.NoUsableServers,
+        { Reason: FetchReason.HttpStatus } when failure.HttpStatus > 0 => Http(failure.HttpStatus),
+        { Reason: FetchReason.Empty } => Texts.T("сервер подписки прислал пустой ответ", "the subscription server sent an empty response"),
+        { Reason: FetchReason.TooLarge } => Texts.T("подписка слишком большая", "the subscription is too large"),
+        { Reason: FetchReason.InsecureUrl } => Texts.T("небезопасный адрес http:// — нужен https://", "an unsafe http:// address — https:// is needed"),
+        { Reason: FetchReason.InvalidUrl } => Texts.T("неверный адрес подписки", "an invalid subscription address"),
+        { Reason: FetchReason.NoServers } => Texts.NoUsableServers,
         _ => coreText
     };
 

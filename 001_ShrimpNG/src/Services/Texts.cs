@@ -253,16 +253,16 @@ public static class Texts
     /// <summary>Почему цепочка не используется.</summary>
     public static string ChainSkip(ShrimpNG.Core.V1.ChainSkip skip, string protocol) => skip switch
     {
-        ShrimpNG.Core.V1.ChainSkip.IsEntry => T(
+        ShrimpNG.Core.V1.ChainSkip.Same => T(
             "Цепочка не используется: выбран сам сервер входа",
             "Chain not used: the selected server is the entry itself"),
-        ShrimpNG.Core.V1.ChainSkip.EntryOffersIt => T(
+        ShrimpNG.Core.V1.ChainSkip.ExitProtocol => T(
             "Цепочка не используется: " + protocol + " нельзя пустить через другой сервер",
             "Chain not used: " + protocol + " cannot go through another server"),
-        ShrimpNG.Core.V1.ChainSkip.OutHasNoProxy => T(
+        ShrimpNG.Core.V1.ChainSkip.ExitNoProxy => T(
             "Цепочка не используется: у выбранного сервера нет прокси",
             "Chain not used: the selected server has no proxy"),
-        ShrimpNG.Core.V1.ChainSkip.EntryHasNoProxy => T(
+        ShrimpNG.Core.V1.ChainSkip.EntryNoProxy => T(
             "Цепочка не используется: у сервера входа нет прокси",
             "Chain not used: the entry server has no proxy"),
         ShrimpNG.Core.V1.ChainSkip.EntryGone => T(
