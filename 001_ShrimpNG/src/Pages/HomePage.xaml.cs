@@ -377,7 +377,7 @@ public sealed partial class HomePage : Page
         => await State.SetModeAsync(ConnectionMode.Vpn);
 
     private async void ProxyCard_Click(object sender, RoutedEventArgs e)
-        => await State.SetModeAsync(ConnectionMode.ProxyOnly);
+        => await State.SetModeAsync(ConnectionMode.Proxy);
 
     private void Server_Click(object sender, RoutedEventArgs e)
     {

@@ -141,8 +141,8 @@ public sealed partial class SettingsPage : Page
 
             var settings = CoreData.Current.Settings;
             // Index 1 is Proxy only and index 0 is VPN, matching the order of the ComboBoxItems in
-            // the markup; any mode other than ProxyOnly shows as VPN.
-            ModeBox.SelectedIndex = ConnectionState.Current.Mode == ConnectionMode.ProxyOnly ? 1 : 0;
+            // the markup; any mode other than Proxy shows as VPN.
+            ModeBox.SelectedIndex = ConnectionState.Current.Mode == ConnectionMode.Proxy ? 1 : 0;
 
             var refresh = settings?.SubscriptionUpdate ?? SubscriptionUpdate.Auto;
             // A value missing from SubUpdates gives IndexOf -1; Math.Max turns that into 0, so the
@@ -585,7 +585,7 @@ public sealed partial class SettingsPage : Page
     private async void ModeBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
     {
         if (_rendering || ModeBox.SelectedIndex < 0) return;
-        await ConnectionState.Current.SetModeAsync(ModeBox.SelectedIndex == 1 ? ConnectionMode.ProxyOnly : ConnectionMode.Vpn);
+        await ConnectionState.Current.SetModeAsync(ModeBox.SelectedIndex == 1 ? ConnectionMode.Proxy : ConnectionMode.Vpn);
     }
 
     private async void SubUpdateBox_SelectionChanged(object sender, SelectionChangedEventArgs e)

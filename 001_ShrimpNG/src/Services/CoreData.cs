@@ -355,3 +355,6 @@ public sealed class CoreData {
         }
     }
 }
+
+/// <summary>What a server is in the two-hop chain: its entry, its exit, or neither.</summary>
+public enum ChainRole { None, Entry, Exit }

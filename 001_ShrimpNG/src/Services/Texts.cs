@@ -209,7 +209,7 @@ public static class Texts
     /// <summary>
     /// "VPN" has no translation because it reads the same in both languages.
     /// </summary>
-    public static string ModeName(ConnectionMode mode) => mode == ConnectionMode.ProxyOnly ? ProxyOnly : "VPN";
+    public static string ModeName(ConnectionMode mode) => mode == ConnectionMode.Proxy ? ProxyOnly : "VPN";
 
     /// <summary>Подпись кнопки, когда подключение идёт: по ней видно и режим.</summary>
     public static string ConnectedIn(ConnectionMode mode) => Connected + " · " + ModeName(mode);
@@ -559,3 +559,6 @@ public static class Texts
         ? $"{n} more {(n == 1 ? "click" : "clicks")} to unlock developer settings"
         : $"Ещё {n} {Wording.Plural(n, "нажатие", "нажатия", "нажатий")} для разблокировки настроек разработчика";
 }
+
+/// <summary>Язык текстов программы.</summary>
+public enum UiLanguage { Russian, English }
