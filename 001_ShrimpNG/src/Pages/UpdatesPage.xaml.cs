@@ -45,12 +45,61 @@ public sealed partial class UpdatesPage : Page
     }
 
     /// <summary>
+    /// The status card: what the service is doing or found, and the one action that fits it, the
+    /// same action StatusAction_Click takes in that state.
+    /// </summary>
+    private void RenderStatus()
+    {
+        var updates = _updates;
+        var state = updates?.State;
+        InstalledText.Text = updates?.InstalledLabel ?? "";
+        var checkedAt = Texts.AppUpdateLastChecked(updates?.LastChecked);
+        var size = updates?.Offer?.Build.Size ?? 0;
+        var downloaded = updates?.Downloaded ?? 0;
+        var percent = size > 0 ? (int)(100 * downloaded / size) : 0;
+        (string title, string detail, string glyph, string? action) = state switch
+        {
+            null => (Texts.AppUpdateUnsupported, "", "\uE946", null),
+            AppUpdateState.Checking => (Texts.AppUpdateChecking, "", "", null),
+            AppUpdateState.UpToDate => (Texts.AppUpdateLatest, checkedAt, "\uE930", Texts.AppUpdateCheck),
+            AppUpdateState.Available when updates!.Offer is { } offer =>
+                (Texts.AppUpdateAvailable(offer.Release.Version), checkedAt, "\uE896", Texts.AppUpdateDownload),
+            // A newer release with no build for this machine leaves nothing to do here.
+            AppUpdateState.Available or AppUpdateState.Unsupported =>
+                (Texts.AppUpdateUnsupported, checkedAt, "\uE946", state == AppUpdateState.Unsupported ? Texts.AppUpdateCheck : null),
+            AppUpdateState.CheckFailed => (Texts.AppUpdateCheckFailed, CheckFailureDetail(updates), "\uE7BA", Texts.AppUpdateRetry),
+            AppUpdateState.Downloading => (Texts.AppUpdateDownloading(percent),
+                Texts.AppUpdateProgress(Wording.FileSize(downloaded), Wording.FileSize(size)), "", Texts.Cancel),
+            AppUpdateState.DownloadFailed => (Texts.AppUpdateFailed, DownloadFailureDetail(updates), "\uE7BA", Texts.AppUpdateRetry),
+            AppUpdateState.Ready when updates!.Offer is { } ready =>
+                (Texts.AppUpdateReady, Texts.AppUpdateReadyDetail(ready.Release.Version), "\uE896", Texts.AppUpdateInstall),
+            AppUpdateState.Installing => (Texts.AppUpdateInstalling, "", "", null),
+            AppUpdateState.InstallFailed => (Texts.AppUpdateFailed, "", "\uE7BA", Texts.AppUpdateRetry),
+            _ => (checkedAt, "", "\uE895", Texts.AppUpdateCheck),
+        };
+        StatusTitle.Text = title;
+        StatusDetail.Text = detail;
+        StatusDetail.Visibility = Show(detail.Length > 0);
+        // An empty glyph means work under way: the ring takes the icon's place.
+        StatusIcon.Glyph = glyph;
+        StatusIcon.Visibility = Show(glyph.Length > 0);
+        BusyRing.IsActive = glyph.Length == 0;
+        BusyRing.Visibility = Show(glyph.Length == 0);
+        DownloadProgress.Visibility = Show(state == AppUpdateState.Downloading);
+        DownloadProgress.Value = percent;
+        StatusAction.Content = action;
+        StatusAction.Visibility = Show(action is not null);
+        // Only a running download can be acted on while the service is busy: it can be cancelled, once.
+        StatusAction.IsEnabled = state == AppUpdateState.Downloading ? updates?.CancellingDownload == false : updates?.IsBusy == false;
+    }
+
+    /// <summary>
     /// Order of precedence is signature failure, then HTTP status, then generic network failure.
     /// Any other error gives an empty detail.
     /// </summary>
     private static string CheckFailureDetail(AppUpdateService? updates) =>
         updates is null ? ""
-        : updates.Error == AppUpdateError.Signature
+        : updates.Error == AppUpdateError.Feed
             ? Texts.AppUpdateSignatureFailed
             : updates.HttpError is { } http
                 ? Texts.AppUpdateHttpError(http)
@@ -154,7 +203,7 @@ public sealed partial class UpdatesPage : Page
                     await ConfirmInstallAsync(updates, offer);
                 break;
             case AppUpdateState.Idle:
-            case AppUpdateState.Latest:
+            case AppUpdateState.UpToDate:
             case AppUpdateState.Unsupported:
             case AppUpdateState.CheckFailed:
                 await updates.CheckNowAsync();

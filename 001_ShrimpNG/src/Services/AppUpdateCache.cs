@@ -19,6 +19,27 @@ internal sealed class AppUpdateCache
     /// </summary>
     private string FeedPath(UpdateChannel channel) => Path.Combine(DirectoryPath, channel == UpdateChannel.Beta ? "beta.json" : "stable.json");
 
+    /// The envelope saved for the channel and when it was saved; null when there is none, it can't be
+    /// read, or it is larger than SaveAsync would have written.
+    internal async Task<(byte[] Envelope, DateTimeOffset CachedAt)?> ReadAsync(UpdateChannel channel, CancellationToken token)
+    {
+        var path = FeedPath(channel);
+        try
+        {
+            var file = new FileInfo(path);
+            if (!file.Exists || file.Length > MaxCachedEnvelopeBytes)
+            {
+                return null;
+            }
+            var cachedAt = new DateTimeOffset(file.LastWriteTimeUtc);
+            return (await File.ReadAllBytesAsync(path, token), cachedAt);
+        }
+        catch (Exception ex) when (ex is IOException or UnauthorizedAccessException)
+        {
+            return null;
+        }
+    }
+
     /// Stores an envelope for the channel so it can be reused later.
     internal async Task SaveAsync(UpdateChannel channel, byte[] envelope, CancellationToken token)
     {
