@@ -394,9 +394,10 @@ public sealed class CoreService(IConfiguration config, IHostApplicationLifetime 
             foreach (var rule in routing.Rules)
             {
                 if (rule.Id.Length == 0) rule.Id = NewId("rule");
-                rule.TargetMissing = rule.Target?.Kind == RuleTargetKind.Server && Find(rule.Target.ServerId) is null;
-                if (rule.Target?.Kind == RuleTargetKind.Server && Find(rule.Target.ServerId) is { } target)
-                    rule.Target.ServerName = target.Server.Name;
+                var server = rule.Target?.Kind == RuleTargetKind.Server ? rule.Target : null;
+                var target = server is null ? null : Find(server.ServerId);
+                rule.TargetMissing = server is not null && target is null;
+                if (target is not null) server!.ServerName = target.Server.Name;
             }
             _routing = routing;
             Publish(dataChanged: true);
