@@ -1,6 +1,7 @@
 using System.ComponentModel;
 using System.Drawing;
 using H.NotifyIcon.Core;
+using Microsoft.UI.Dispatching;
 
 namespace ShrimpNG.Services;
 
@@ -23,13 +24,15 @@ public sealed class TrayIcon : IDisposable
 
     public TrayIcon(Action show, Action chooseServer, Action exit)
     {
-        _open = new PopupMenuItem(Texts.OpenApp, (_, _) => show());
-        _chooseServer = new PopupMenuItem(Texts.ChooseServer, (_, _) => chooseServer());
-        _exit = new PopupMenuItem(Texts.Exit, (_, _) => exit());
+        // The icon raises its clicks on a thread of its own; the actions touch the window, so they run on this one.
+        var ui = DispatcherQueue.GetForCurrentThread();
+        _open = new PopupMenuItem(Texts.OpenApp, (_, _) => ui.TryEnqueue(show.Invoke));
+        _chooseServer = new PopupMenuItem(Texts.ChooseServer, (_, _) => ui.TryEnqueue(chooseServer.Invoke));
+        _exit = new PopupMenuItem(Texts.Exit, (_, _) => ui.TryEnqueue(exit.Invoke));
         _icon.ContextMenu = new PopupMenu { Items = { _open, _chooseServer, new PopupMenuSeparator(), _exit } };
         _icon.MessageWindow.MouseEventReceived += (_, e) =>
         {
-            if (e.MouseEvent == MouseEvent.IconLeftMouseUp) show();
+            if (e.MouseEvent == MouseEvent.IconLeftMouseUp) ui.TryEnqueue(show.Invoke);
             else if (e.MouseEvent == MouseEvent.BalloonToolTipClicked) UpdateNotificationClicked?.Invoke();
         };
         Update();
