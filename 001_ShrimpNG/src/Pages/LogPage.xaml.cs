@@ -68,6 +68,7 @@ public sealed partial class LogsPage : Page
         {
             LevelBox.IsEnabled = false;
             SessionsNote.Text = Texts.NoCoreShrimp;
+            SessionsNote.Visibility = Visibility.Visible;
             return;
         }
         Render(settings, sessions);
