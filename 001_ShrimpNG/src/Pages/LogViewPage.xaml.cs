@@ -137,7 +137,11 @@ public sealed partial class LogViewPage : Page
                 _active = IsService || response.Active;     // a service log has no end, a session one ends
             } while (response.Lines.Count != 0 && response.Next < response.Size);
         }
-        catch (RpcException) { _reading = false; return; }  // the session was deleted or the core is gone
+        catch (RpcException)                                // the session was deleted or the core is gone
+        {
+            // The calls before the failure moved _offset past their lines, so those are shown.
+            if (added.Count == 0) { _reading = false; return; }
+        }
         _reading = false;
         _loaded = true;
         Show(added, restart);
@@ -354,7 +358,19 @@ public sealed partial class LogViewPage : Page
         var file = await picker.PickSaveFileAsync();
         if (file is null) return;
         // UTF-8 without a byte order mark.
-        await File.WriteAllLinesAsync(file.Path, _all.Select(l => l.Raw), new UTF8Encoding(false));
+        try { await File.WriteAllLinesAsync(file.Path, _all.Select(l => l.Raw), new UTF8Encoding(false)); }
+        catch (Exception error) when (error is IOException or UnauthorizedAccessException)
+        {
+            // a locked or read-only file: said in a dialog, the log stays as it is
+            await new ContentDialog
+            {
+                XamlRoot = XamlRoot,
+                RequestedTheme = ActualTheme,
+                Title = Texts.SaveFailed,
+                Content = error.Message,
+                CloseButtonText = Texts.AppUpdateOk,
+            }.ShowAsync();
+        }
     }
 
     private async void Clear_Click(object sender, RoutedEventArgs e)

@@ -139,7 +139,7 @@ sealed class ProgramPicker
         // The dialog is awaited only after loading, so the result reflects choices made on the
         // loaded list; cancelling returns an empty list.
         return await dialog == ContentDialogResult.Primary
-            ? picker._programs.Where(p => picker._picked.Contains(p.FileName)).Select(p => p.FileName).ToList()
+            ? picker._programs.Where(p => picker._picked.Contains(p.FileName)).Select(p => p.FileName).Distinct(StringComparer.OrdinalIgnoreCase).ToList()
             : [];
     }
 

@@ -190,7 +190,8 @@ public static class AppleEmoji
     }
 
     /// <summary>Whether a text element renders as an emoji: it carries a variation selector, keycap or
-    /// joiner, starts with a codepoint from U+1F000 on, or is one of the BMP characters listed below.</summary>
+    /// joiner, starts with a codepoint of the emoji blocks U+1F000 to U+1FAFF, or is one of the BMP
+    /// characters listed below.</summary>
     private static bool LooksLikeEmoji(string element)
     {
         if (element.Length == 0)
@@ -207,7 +208,7 @@ public static class AppleEmoji
 
         // ConvertToUtf32 reads a surrogate pair as one codepoint; an unpaired surrogate throws.
         int cp = char.ConvertToUtf32(element, 0);
-        return cp >= 0x1F000 || Array.Exists(BmpEmojiPresentation,
+        return cp is >= 0x1F000 and <= 0x1FAFF || Array.Exists(BmpEmojiPresentation,
             (range) => cp >= range.First && cp <= range.Last);
     }
 
