@@ -24,8 +24,8 @@ public sealed class ServerRow : INotifyPropertyChanged
         var core = CoreData.Current;
         // A ping absent from the core's data becomes null, which the row renders as no reading at
         // all; a stored negative value still counts as a failed one.
-        int? pending = core.Pings.TryGetValue(server.Id, out var ms) ? ms : null;
-        return new ServerRow(server, pending, core.Testing.Contains(server.Id), core.ChainRoleOf(server.Id, server.Unchainable));
+        int? ping = core.Pings.TryGetValue(server.Id, out var ms) ? ms : null;
+        return new ServerRow(server, ping, core.Testing.Contains(server.Id), core.ChainRoleOf(server.Id, server.Unchainable));
     }
 
     public ServerRow(Server server, int? ping, bool testing = false, ChainRole role = ChainRole.None)

@@ -62,7 +62,7 @@ sealed class ProgramPicker
             MinWidth = 0,
             VerticalAlignment = VerticalAlignment.Center,
         };
-        AutomationProperties(_background, Texts.ShowBackground);
+        SetAutomationName(_background, Texts.ShowBackground);
         _background.Toggled += (_, _) => Fill();
         var backgroundLabel = new TextBlock
         {
@@ -178,13 +178,13 @@ sealed class ProgramPicker
 
                 // A program already added is shown checked,
                 // but it is not offered again.
-                var healed = _have.Contains(p.FileName);
+                var alreadyAdded = _have.Contains(p.FileName);
 
-                var item = new ListViewItem { Content = Row(p), Tag = p.FileName, IsEnabled = !healed };
+                var item = new ListViewItem { Content = Row(p), Tag = p.FileName, IsEnabled = !alreadyAdded };
                 _list.Items.Add(item);
                 // Re-selecting from _picked after each rebuild is what keeps checkmarks across
                 // searches and the background toggle.
-                if (healed || _picked.Contains(p.FileName)) _list.SelectedItems.Add(item);
+                if (alreadyAdded || _picked.Contains(p.FileName)) _list.SelectedItems.Add(item);
             }
         }
         finally
@@ -282,7 +282,7 @@ sealed class ProgramPicker
         }
     }
 
-    static void AutomationProperties(UIElement element, string name)
+    static void SetAutomationName(UIElement element, string name)
     {
         Microsoft.UI.Xaml.Automation.AutomationProperties.SetName(element, name);
     }

@@ -29,11 +29,11 @@ internal static class AppUpdateLauncher
         }
         var request = Guid.NewGuid();
         using var identity = WindowsIdentity.GetCurrent();
-        var owner_sid = identity.User ?? throw new InvalidOperationException("No update pipe owner.");
+        var ownerSid = identity.User ?? throw new InvalidOperationException("No update pipe owner.");
         var security = new PipeSecurity();
         // Protected with no inherited rules, so only the two entries below can open the pipe.
         security.SetAccessRuleProtection(true, false);
-        security.AddAccessRule(new PipeAccessRule(owner_sid, PipeAccessRights.FullControl, AccessControlType.Allow));
+        security.AddAccessRule(new PipeAccessRule(ownerSid, PipeAccessRights.FullControl, AccessControlType.Allow));
         // Administrators get read rights only, which is what the elevated helper needs to receive
         // the stream; it cannot write back.
         security.AddAccessRule(new PipeAccessRule(

@@ -137,10 +137,10 @@ public static class Wording
     /// <summary>Размер файла: «832 КБ» / «12,4 МБ».</summary>
     public static string FileSize(long bytes)
     {
-        var ru = Texts.IsEnglish ? English : Russian;
+        var culture = Texts.IsEnglish ? English : Russian;
         return bytes < 1024L * 1024
-            ? System.Math.Ceiling(bytes / 1024d).ToString("0", ru) + Texts.T(" КБ", " KB")
-            : (bytes / 1024.0 / 1024.0).ToString("0.#", ru) + Texts.T(" МБ", " MB");
+            ? System.Math.Ceiling(bytes / 1024d).ToString("0", culture) + Texts.T(" КБ", " KB")
+            : (bytes / 1024.0 / 1024.0).ToString("0.#", culture) + Texts.T(" МБ", " MB");
     }
 
     /// <summary>Задержка: «нет ответа» / «47 мс».</summary>
