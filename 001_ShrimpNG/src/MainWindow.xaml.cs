@@ -246,7 +246,7 @@ public sealed partial class MainWindow : Window
         // Keeps the scroll position and the named, focused control so the page can be rebuilt
         // under the new language without jumping; a page whose content is not a ScrollViewer
         // restores to offset 0.
-        double offset = ((current as Page)?.Content as ScrollViewer)?.VerticalOffset ?? 0;
+        double offset = (current.Content as ScrollViewer)?.VerticalOffset ?? 0;
         Control? focus = FocusManager.GetFocusedElement(current.XamlRoot) as Control;
         FocusState focusState = focus != null && focus.FocusState == FocusState.Keyboard
             ? FocusState.Keyboard : FocusState.Programmatic;

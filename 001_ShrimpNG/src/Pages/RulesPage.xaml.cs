@@ -356,9 +356,7 @@ public sealed partial class RulesPage : Page
                             GroupName = "target",
                             IsChecked = current.Kind == RuleTargetKind.Server && current.ServerId == server.Id,
                         };
-                        // Copied to a local so each item's Click carries its own server's id.
-                        var id = server.Id;
-                        item.Click += (_, _) => choose(new RuleTarget { Kind = RuleTargetKind.Server, ServerId = id });
+                        item.Click += (_, _) => choose(new RuleTarget { Kind = RuleTargetKind.Server, ServerId = server.Id });
                     }
                     if (icon is not null)
                     {

@@ -343,13 +343,13 @@ public sealed partial class SettingsPage : Page
         if (!ConnectionState.Current.CoreAvailable)
         {
             _geo = null;
-            RenderAll();
+            RenderGeoGuarded();
             return;
         }
         // A failed call counts as no state at all, which disables the geodata controls.
         try { _geo = await CoreClient.Api.GetGeoFilesAsync(new GetGeoFilesRequest()); }
         catch (RpcException) { _geo = null; }
-        RenderAll();
+        RenderGeoGuarded();
         // Poll while the daemon still runs a refresh kicked off elsewhere.
         if (_geo?.Updating == true && IsLoaded) _geoTimer.Start();
     }
@@ -358,7 +358,7 @@ public sealed partial class SettingsPage : Page
     /// RenderGeo sets controls that raise their own change handlers, so it runs under the same
     /// _rendering guard as Render.
     /// </summary>
-    private void RenderAll()
+    private void RenderGeoGuarded()
     {
         _rendering = true;
         try { RenderGeo(); } finally { _rendering = false; }
@@ -371,7 +371,7 @@ public sealed partial class SettingsPage : Page
         // answers.
         _geoUpdating = true;
         ClearGeoNotices();
-        RenderAll();
+        RenderGeoGuarded();
 
         UpdateGeoFilesResponse response = null;
         // The response carries the new state, so no second GetGeoFiles call is needed on success.
@@ -381,7 +381,7 @@ public sealed partial class SettingsPage : Page
 
         // A refused request leaves the notices empty and reloads the state instead.
         if (response is not null) ShowGeoResults(response.Results);
-        RenderAll();
+        RenderGeoGuarded();
         if (response is null) await LoadGeoAsync();
     }
 
@@ -479,7 +479,7 @@ public sealed partial class SettingsPage : Page
         // the daemon last reported.
         try { _geo = await CoreClient.Api.SetGeoFilesAsync(request); }
         catch (RpcException) { }
-        RenderAll();
+        RenderGeoGuarded();
     }
 
     private void RenderCore(Core.V1.Settings settings)
@@ -498,8 +498,7 @@ public sealed partial class SettingsPage : Page
         var running = state.Status == ConnectionStatus.Connected && state.CoreEngine != CoreEngine.Unspecified
             ? state.CoreEngine
             : _info?.RynetPresent == false ? CoreEngine.Xray : engine;
-        var core = CoreName(running);
-        ShowCoreInUse(core);
+        ShowCoreInUse(CoreName(running));
         CoreLink.NavigateUri = SourceOf(running);
 
         // Version and About show the requested engine and its version, as known.
