@@ -1,5 +1,4 @@
 using System;
-using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
@@ -504,7 +503,7 @@ public sealed partial class SubscriptionsPage : Page
         await RunAsync(null, () => CoreData.Current.RemoveSubscriptionAsync(id));
     }
 
-    // ------------------------ add subscription by URL 订阅链接 ------------------------
+    // ------------------------ add subscription by URL ------------------------
 
     /// <summary>
     /// Asks for a subscription URL and adds it. Without an initial URL the box is prefilled from the

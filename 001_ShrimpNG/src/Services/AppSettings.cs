@@ -35,7 +35,7 @@ public sealed class AppSettings
     public string Language { get; set; } = "system";
 
     /// <summary>
-    /// How the client pings servers: <c>http</c> (the default) or <c>ping</c>.
+    /// How the client pings servers: <c>http</c> (the default), <c>tcp</c> or <c>tls</c>.
     /// </summary>
     public string PingMethod { get; set; } = "http";
 
