@@ -15,6 +15,7 @@ internal static class FeedFormat
     private const int MaxHistory = 100;
     private const int MaxNoteLines = 32;
     private const int MaxNoteLineLength = 512;
+    private const int MaxVersionLength = 32;
 
     private static readonly JsonDocumentOptions JsonOptions = new()
     {
@@ -71,12 +72,12 @@ internal static class FeedFormat
 
         var latest = Release(fields);
         var builds = new Dictionary<string, UpdateBuild>(StringComparer.Ordinal);
-        var builders = fields["builds"];
-        if (builders.ValueKind != JsonValueKind.Object)
+        var byArchitecture = fields["builds"];
+        if (byArchitecture.ValueKind != JsonValueKind.Object)
         {
             throw new UpdateFeedException("The update feed builds must be an object.");
         }
-        foreach (var property in builders.EnumerateObject())
+        foreach (var property in byArchitecture.EnumerateObject())
         {
             // Only x64 and arm64 are accepted. The ContainsKey test guards the Add below, even
             // though the JSON reader itself may report a repeated property twice.
@@ -155,7 +156,7 @@ internal static class FeedFormat
 
     internal static Version? ThreePartVersion(string text)
     {
-        if (text.Length is < 5 or > MaxNoteLines)
+        if (text.Length is < 5 or > MaxVersionLength)
         {
             return null;
         }
