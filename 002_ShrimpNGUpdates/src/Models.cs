@@ -26,8 +26,8 @@ public enum UpdateChannel
 public sealed record UpdateBuild(Uri Url, string Sha256, long Size, int MinWindowsBuild);
 
 /// <summary>
-/// One published release: version, date, and per-category notes. <see cref="Notes"/> keys are
-/// category ids (e.g. <c>new</c>, <c>improved</c>, <c>fixed</c>).
+/// One published release: version, date, and notes per language. <see cref="Notes"/> keys are
+/// language codes (<c>en</c>, <c>ru</c>).
 /// </summary>
 public sealed record UpdateRelease(Version Version, DateOnly Date,
     IReadOnlyDictionary<string, IReadOnlyList<string>> Notes);
